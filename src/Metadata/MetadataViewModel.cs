@@ -254,7 +254,7 @@ namespace WebApiDemoClient.Metadata
             var url = "";
             if (SymbolKeyGetSpecifiedContracts != null)
             {
-                url = _urlGenerator.GetSpecifiedDerivativesMetadataUrl(SymbolKeyGetSpecifiedContracts.Split(',').Select(s => s).ToList());
+                url = _urlGenerator.GetSpecifiedDerivativesMetadataUrl(SymbolKeyGetSpecifiedContracts.Split(',').Select(s => s.Trim()).ToList());
                 Clipboard.SetText(url);
                 _outputViewModel.WriteLine("Expression copied to clipboard");
             }
@@ -397,30 +397,6 @@ namespace WebApiDemoClient.Metadata
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-
-        /// <summary>
-        /// Wraps a parameterless action as an ICommand. The command parameter is ignored.
-        /// </summary>
-        private class CommandHandler : ICommand
-        {
-            private Action _action;
-            public CommandHandler(Action action)
-            {
-                _action = action;
-            }
-            /// <summary>
-            /// Every command is always enabled, so CanExecuteChanged is never raised.
-            /// </summary>
-            public bool CanExecute(object parameter)
-            {
-                return true;
-            }
-            public event EventHandler CanExecuteChanged;
-            public void Execute(object parameter)
-            {
-                _action();
-            }
         }
     }
 }
