@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using WebApiDemoClient.Authenticate.Window;
+using WebApiDemoClient.Metadata;
 
 namespace WebApiDemoClient
 {
@@ -9,13 +10,16 @@ namespace WebApiDemoClient
     {
         private readonly OutputViewModel _outputViewModel;
         private readonly LoginWindowViewModel _loginWindowViewModel;
+        private readonly MetadataWindow _metadataWindow;
 
-        public MainWindow(OutputViewModel outputViewModel, IConnectionHandler connectionHandler, LoginWindowViewModel loginWindowViewModel)
+        public MainWindow(OutputViewModel outputViewModel, IConnectionHandler connectionHandler, LoginWindowViewModel loginWindowViewModel, IMetadataViewModel metadataViewModel, MetadataWindow metadataWindow)
         {
             InitializeComponent();
             _outputViewModel = outputViewModel;
             _loginWindowViewModel = loginWindowViewModel;
+            _metadataWindow = metadataWindow;
             OutputPanel.DataContext = outputViewModel;
+            MetadataPanel.DataContext = metadataViewModel;
             // The events may come from any thread.
             connectionHandler.Connected += (sender, e) => Dispatcher.Invoke(() => TxtConnectionState.Text = "Connected");
             connectionHandler.Disconeccted += (sender, e) => Dispatcher.Invoke(() => TxtConnectionState.Text = "Disconnected");
@@ -26,6 +30,11 @@ namespace WebApiDemoClient
             var logIn = new LogIn(_loginWindowViewModel) { Owner = this };
             _loginWindowViewModel.WindowOpened(logIn.TxtPassword);
             logIn.ShowDialog();
+        }
+
+        private void BtnShowMetadata_Click(object sender, RoutedEventArgs e)
+        {
+            _metadataWindow.Show();
         }
 
         private void LstOutput_SelectionChanged(object sender, SelectionChangedEventArgs e)
