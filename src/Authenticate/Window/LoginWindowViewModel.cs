@@ -8,14 +8,15 @@ using WebApiDemoClient.Annotations;
 namespace WebApiDemoClient.Authenticate.Window
 {
     /// <summary>
-    /// Backs the LogIn window. The log in command takes the window's PasswordBox as its parameter,
-    /// so the password is never bound.
+    /// Backs the LogIn window. The log in and clear commands take the window's PasswordBox as their
+    /// parameter, so the password is never bound.
     /// </summary>
     public class LoginWindowViewModel : INotifyPropertyChanged
     {
         private readonly IAuthorizor _authorizor;
         private readonly ITicketHolder _ticketHolder;
         private ICommand _loginCommand;
+        private ICommand _clearCredentialsCommand;
         private string _username;
         private string _clientId;
         private string _status;
@@ -60,11 +61,21 @@ namespace WebApiDemoClient.Authenticate.Window
 
         public ICommand LoginCommand => _loginCommand ?? (_loginCommand = new CommandHandler(Login));
 
+        public ICommand ClearCredentialsCommand => _clearCredentialsCommand ?? (_clearCredentialsCommand = new CommandHandler(ClearCredentials));
+
         /// <summary>
-        /// Called as the LogIn window opens: a held ticket's validity shows in the status.
+        /// Called as the LogIn window opens: a saved credential fills the fields, and a held
+        /// ticket's validity shows in the status.
         /// </summary>
         public async void WindowOpened(PasswordBox passwordBox)
         {
+            string username, password, clientId;
+            if (CredentialManager.ReadCredential(out username, out password, out clientId))
+            {
+                Username = username;
+                ClientId = clientId;
+                passwordBox.Password = password;
+            }
             var token = _ticketHolder.GetTicket().Token;
             if (token != null)
                 Status = "Held token: " + await _authorizor.IsTokenValid(token);
@@ -84,8 +95,19 @@ namespace WebApiDemoClient.Authenticate.Window
                     return;
                 }
                 _ticketHolder.SetTicket(ticket);
+                if (SaveCredentials)
+                    CredentialManager.WriteCredential(Username, password, ClientId);
                 Status = "Logged in. The token expires " + ticket.ExpireTime;
             });
+        }
+
+        private void ClearCredentials(object parameter)
+        {
+            CredentialManager.DeleteCredential();
+            Username = "";
+            ClientId = "";
+            ((PasswordBox)parameter).Password = "";
+            Status = "Credentials cleared";
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
