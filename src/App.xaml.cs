@@ -3,6 +3,9 @@ using WebApiDemoClient.Authenticate;
 using WebApiDemoClient.Authenticate.Window;
 using WebApiDemoClient.Http;
 using WebApiDemoClient.Metadata;
+using WebApiDemoClient.SignalR;
+using WebApiDemoClient.Spot.ViewModels;
+using WebApiDemoClient.Subscriptions;
 
 namespace WebApiDemoClient
 {
@@ -19,12 +22,17 @@ namespace WebApiDemoClient
             var ticketHolder = new TicketHolder();
             var httpClientBuilder = new HttpClientBuilder(new ProxyHandler());
             var urlGenerator = new UrlGenerator();
-            var loginWindowViewModel = new LoginWindowViewModel(new Authorizor(httpClientBuilder), ticketHolder);
+            var signalRHandler = new SignalRHandler(outputViewModel, connectionHandler);
+            signalRHandler.InitializeSignalrServer();
+            var loginWindowViewModel = new LoginWindowViewModel(new Authorizor(httpClientBuilder), ticketHolder, signalRHandler);
             var metadataViewModel = new MetadataViewModel(httpClientBuilder, urlGenerator, new MetadataRequester(connectionHandler), outputViewModel, ticketHolder);
+            var subscriptionsViewModel = new SubscriptionsViewModel(new HttpSubscriptionHandler(connectionHandler), outputViewModel, urlGenerator);
+            var spotViewModel = new SpotViewModel(new DataRequester(connectionHandler), subscriptionsViewModel, ticketHolder, outputViewModel, httpClientBuilder, urlGenerator);
 
             // MainWindow is set by hand, since the metadata window is created first and only hides when
             // closed.
-            MainWindow = new MainWindow(outputViewModel, connectionHandler, loginWindowViewModel, metadataViewModel, new MetadataWindow(metadataViewModel));
+            MainWindow = new MainWindow(outputViewModel, connectionHandler, loginWindowViewModel, metadataViewModel, new MetadataWindow(metadataViewModel),
+                spotViewModel, signalRHandler, subscriptionsViewModel);
             MainWindow.Show();
         }
     }

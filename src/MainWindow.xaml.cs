@@ -3,6 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using WebApiDemoClient.Authenticate.Window;
 using WebApiDemoClient.Metadata;
+using WebApiDemoClient.SignalR;
+using WebApiDemoClient.Spot.ViewModels;
+using WebApiDemoClient.Subscriptions;
 
 namespace WebApiDemoClient
 {
@@ -12,7 +15,8 @@ namespace WebApiDemoClient
         private readonly LoginWindowViewModel _loginWindowViewModel;
         private readonly MetadataWindow _metadataWindow;
 
-        public MainWindow(OutputViewModel outputViewModel, IConnectionHandler connectionHandler, LoginWindowViewModel loginWindowViewModel, IMetadataViewModel metadataViewModel, MetadataWindow metadataWindow)
+        public MainWindow(OutputViewModel outputViewModel, IConnectionHandler connectionHandler, LoginWindowViewModel loginWindowViewModel, IMetadataViewModel metadataViewModel, MetadataWindow metadataWindow,
+            SpotViewModel spotViewModel, ISignalRHandler signalRHandler, ISubscriptionsViewModel subscriptionsViewModel)
         {
             InitializeComponent();
             _outputViewModel = outputViewModel;
@@ -20,9 +24,16 @@ namespace WebApiDemoClient
             _metadataWindow = metadataWindow;
             OutputPanel.DataContext = outputViewModel;
             MetadataPanel.DataContext = metadataViewModel;
-            // The events may come from any thread.
-            connectionHandler.Connected += (sender, e) => Dispatcher.Invoke(() => TxtConnectionState.Text = "Connected");
-            connectionHandler.Disconeccted += (sender, e) => Dispatcher.Invoke(() => TxtConnectionState.Text = "Disconnected");
+            SpotPanel.DataContext = spotViewModel;
+            Closed += (sender, e) =>
+            {
+                subscriptionsViewModel.Dispose();
+                signalRHandler.Dispose();
+            };
+            // The events may come from any thread, one that the UI thread waits for among them
+            // (SignalR's while it stops), so the text is set without waiting.
+            connectionHandler.Connected += (sender, e) => Dispatcher.BeginInvoke(new Action(() => TxtConnectionState.Text = "Connected"));
+            connectionHandler.Disconeccted += (sender, e) => Dispatcher.BeginInvoke(new Action(() => TxtConnectionState.Text = "Disconnected"));
         }
 
         private void BtnLogIn_Click(object sender, RoutedEventArgs e)

@@ -6,7 +6,8 @@ using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// MaxParallelThreads -1 leaves tests without a synchronization context, as the program's non-UI threads are.
+[assembly: CollectionBehavior(DisableTestParallelization = true, MaxParallelThreads = -1)]
 
 namespace WebApiDemoClient.Tests
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WebApiDemoClient.Annotations;
+using WebApiDemoClient.SignalR;
 
 namespace WebApiDemoClient.Authenticate.Window
 {
@@ -15,16 +16,18 @@ namespace WebApiDemoClient.Authenticate.Window
     {
         private readonly IAuthorizor _authorizor;
         private readonly ITicketHolder _ticketHolder;
+        private readonly ISignalRHandler _signalRHandler;
         private ICommand _loginCommand;
         private ICommand _clearCredentialsCommand;
         private string _username;
         private string _clientId;
         private string _status;
 
-        public LoginWindowViewModel(IAuthorizor authorizor, ITicketHolder ticketHolder)
+        public LoginWindowViewModel(IAuthorizor authorizor, ITicketHolder ticketHolder, ISignalRHandler signalRHandler)
         {
             _authorizor = authorizor;
             _ticketHolder = ticketHolder;
+            _signalRHandler = signalRHandler;
         }
 
         public string Username
@@ -98,6 +101,7 @@ namespace WebApiDemoClient.Authenticate.Window
                 if (SaveCredentials)
                     CredentialManager.WriteCredential(Username, password, ClientId);
                 Status = "Logged in. The token expires " + ticket.ExpireTime;
+                _signalRHandler.ConnectToSignalR(ticket);
             });
         }
 
