@@ -53,5 +53,24 @@ namespace WebApiDemoClient.Tests
                 Settings.Default.ServerAddress = serverAddress;
             }
         }
+
+        [Fact]
+        public async Task RequestsGoThroughTheSettingsProxy()
+        {
+            Settings.Default.UseProxy = true;
+            Settings.Default.ProxyAddress = "http://localhost:5000/";
+            try
+            {
+                // Only the proxy, here the stub server, knows the way to this host.
+                var response = await new HttpClientBuilder(new ProxyHandler()).GenerateHttpClient(null).GetAsync("http://market-data.invalid/api/token/valid");
+
+                Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            }
+            finally
+            {
+                Settings.Default.UseProxy = false;
+                Settings.Default.ProxyAddress = "";
+            }
+        }
     }
 }
