@@ -159,11 +159,11 @@ namespace WebApiDemoClient.Metadata
                     _outputViewModel.WriteLine("Metadata received for " + result.Elements.Count + " contracts. See metadata window for complete result.");
                     // Each fetch replaces the grid's view, so the filter has to be reattached to
                     // every new view.
-                    DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
-                    // The filter predicate is assigned on the UI dispatcher. Invoke blocks this
-                    // worker until the assignment is done.
+                    // The view is created and its filter predicate assigned on the UI dispatcher,
+                    // which owns the grid. Invoke blocks this worker until both are done.
                     Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
+                        DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                         DataGridCollection.Filter = new Predicate<object>(Filter);
                     }));
                 }
@@ -197,9 +197,9 @@ namespace WebApiDemoClient.Metadata
                 else
                 {
                     _outputViewModel.WriteLine("Metadata received for " + result.Elements.Count + " contracts. See metadata window for complete result.");
-                    DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                     Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
+                        DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                         DataGridCollection.Filter = new Predicate<object>(Filter);
                     }));
                 }
@@ -237,9 +237,9 @@ namespace WebApiDemoClient.Metadata
                 else
                 {
                     _outputViewModel.WriteLine("Metadata received for " + result.Elements.Count + " contracts. See metadata window for complete result.");
-                    DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                     Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
+                        DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                         DataGridCollection.Filter = new Predicate<object>(Filter);
                     }));
                 }
@@ -280,9 +280,9 @@ namespace WebApiDemoClient.Metadata
                 else
                 {
                     _outputViewModel.WriteLine("Metadata received for " + result.Elements.Count + " spots. See metadata window for complete result.");
-                    DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                     Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
+                        DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                         // Spot rows are SpotMetadataElement, which the contract Filter would
                         // reject, so they get FilterSpots.
                         DataGridCollection.Filter = new Predicate<object>(FilterSpots);
@@ -314,9 +314,9 @@ namespace WebApiDemoClient.Metadata
                 else
                 {
                     _outputViewModel.WriteLine("Metadata received for " + result.Elements.Count + " fundamental products. See metadata window for complete result.");
-                    DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                     Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
+                        DataGridCollection = CollectionViewSource.GetDefaultView(result.Elements);
                         // Fundamental rows are FundaMetadata, so they need FilterFundamental
                         // rather than Filter.
                         DataGridCollection.Filter = new Predicate<object>(FilterFundamental);
