@@ -4,13 +4,13 @@ namespace WebApiDemoClient
 {
     public class ConnectionHandler : IConnectionHandler
     {
-        public event EventHandler Disconeccted;
+        public event EventHandler Disconnected;
 
         public event EventHandler Connected;
 
         public void FireDisconnectedEvent()
         {
-            Disconeccted?.Invoke(this, EventArgs.Empty);
+            Disconnected?.Invoke(this, EventArgs.Empty);
         }
 
         public void FireConnectedEvent()

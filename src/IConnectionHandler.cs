@@ -7,7 +7,7 @@ namespace WebApiDemoClient
     /// </summary>
     public interface IConnectionHandler
     {
-        event EventHandler Disconeccted;
+        event EventHandler Disconnected;
 
         event EventHandler Connected;
 

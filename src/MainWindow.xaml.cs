@@ -33,7 +33,7 @@ namespace WebApiDemoClient
             // The events may come from any thread, one that the UI thread waits for among them
             // (SignalR's while it stops), so the text is set without waiting.
             connectionHandler.Connected += (sender, e) => Dispatcher.BeginInvoke(new Action(() => TxtConnectionState.Text = "Connected"));
-            connectionHandler.Disconeccted += (sender, e) => Dispatcher.BeginInvoke(new Action(() => TxtConnectionState.Text = "Disconnected"));
+            connectionHandler.Disconnected += (sender, e) => Dispatcher.BeginInvoke(new Action(() => TxtConnectionState.Text = "Disconnected"));
         }
 
         private void BtnLogIn_Click(object sender, RoutedEventArgs e)

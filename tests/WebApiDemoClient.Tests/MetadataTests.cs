@@ -52,7 +52,7 @@ namespace WebApiDemoClient.Tests
         {
             var connectionHandler = new ConnectionHandler();
             var disconnected = 0;
-            connectionHandler.Disconeccted += (sender, e) => disconnected++;
+            connectionHandler.Disconnected += (sender, e) => disconnected++;
             var metadataRequester = new MetadataRequester(connectionHandler);
             var httpClient = new HttpClientBuilder(new ProxyHandler()).GenerateHttpClient(null);
 

@@ -57,7 +57,7 @@ namespace WebApiDemoClient.Tests
         public async Task DataRequesterReportsErrorStatusAndUnreachableServer()
         {
             var disconnected = 0;
-            _connectionHandler.Disconeccted += (sender, e) => disconnected++;
+            _connectionHandler.Disconnected += (sender, e) => disconnected++;
             var dataRequester = new DataRequester(_connectionHandler);
             var token = new Authorizor(_httpClientBuilder).VerifyCredentials("demo", "demo-password", "demo-client").Token;
 
@@ -71,7 +71,7 @@ namespace WebApiDemoClient.Tests
         public async Task HttpSubscriptionHandlerReportsErrorStatusAndUnreachableServer()
         {
             var disconnected = 0;
-            _connectionHandler.Disconeccted += (sender, e) => disconnected++;
+            _connectionHandler.Disconnected += (sender, e) => disconnected++;
             var httpSubscriptionHandler = new HttpSubscriptionHandler(_connectionHandler);
             var httpClient = _httpClientBuilder.GenerateHttpClient(null);
 
