@@ -130,7 +130,7 @@ namespace WebApiDemoClient.Metadata
         public ICommand CopyGetSpotMetadataCommand => _copyGetSpotMetadataCommand ?? (_copyGetSpotMetadataCommand = new CommandHandler(CopyGetSpotMetadata));
 
         public ICommand GetFundaMetadataCommand => _getFundaMetadataCommand ?? (_getFundaMetadataCommand = new CommandHandler(GetFundamentalMetadata));
-        public ICommand CopyGetFundaMetadataCommand => _copyGetFundaMetadataCommand ?? (_copyGetFundaMetadataCommand = new CommandHandler(CopyGetFunamentalMetadata));
+        public ICommand CopyGetFundaMetadataCommand => _copyGetFundaMetadataCommand ?? (_copyGetFundaMetadataCommand = new CommandHandler(CopyGetFundamentalMetadata));
 
         public ICommand ApplyFilterCommand => _applyFilterCommand ?? (_applyFilterCommand = new CommandHandler(FilterCollection));
 
@@ -325,7 +325,7 @@ namespace WebApiDemoClient.Metadata
             });
         }
 
-        private void CopyGetFunamentalMetadata()
+        private void CopyGetFundamentalMetadata()
         {
             var url = FundamentalProductsUrl;
             Clipboard.SetText(url);
