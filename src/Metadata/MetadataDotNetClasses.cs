@@ -80,7 +80,7 @@ namespace WebApiDemoClient.Metadata
                 if (value != null)
                     _liquidity = double.Parse(value, CultureInfo.InvariantCulture);
                 else
-                    _liquidity = double.Parse("0.5", CultureInfo.InvariantCulture);
+                    _liquidity = 0.5;
             }
         }
         private DateTime? _tradingStart;
@@ -97,7 +97,7 @@ namespace WebApiDemoClient.Metadata
             }
             set
             {
-                _tradingStart = value.HasValue ? value.Value : (DateTime?)null;
+                _tradingStart = value;
             }
         }
 
@@ -116,7 +116,7 @@ namespace WebApiDemoClient.Metadata
 
             set
             {
-                _tradingEnd = value.HasValue ? value.Value : (DateTime?)null;
+                _tradingEnd = value;
             }
         }
         [DisplayFormat(DataFormatString = "yyyy-MM-dd")]
@@ -169,8 +169,7 @@ namespace WebApiDemoClient.Metadata
             var result = new MetadataResult();
             try
             {
-                var httpTask = httpClient.GetAsync(requestUrl);
-                var response = await httpTask;
+                var response = await httpClient.GetAsync(requestUrl);
                 if (response.IsSuccessStatusCode)
                 {
                     // Decompression is used only for the exact, case-sensitive value "deflate".
@@ -239,8 +238,7 @@ namespace WebApiDemoClient.Metadata
             var result = new SpotMetadataResult();
             try
             {
-                var httpTask = httpClient.GetAsync(requestUrl);
-                var response = await httpTask;
+                var response = await httpClient.GetAsync(requestUrl);
                 if (response.IsSuccessStatusCode)
                 {
                     if (!string.IsNullOrEmpty(_httpCompress) && _httpCompress == "deflate")
@@ -297,8 +295,7 @@ namespace WebApiDemoClient.Metadata
             var result = new FundamentalMetadataResult();
             try
             {
-                var httpTask = httpClient.GetAsync(requestUrl);
-                var response = await httpTask;
+                var response = await httpClient.GetAsync(requestUrl);
                 if (response.IsSuccessStatusCode)
                 {
                     if (!string.IsNullOrEmpty(_httpCompress) && _httpCompress == "deflate")
