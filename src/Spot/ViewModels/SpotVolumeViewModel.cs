@@ -4,7 +4,7 @@ using WebApiDemoClient.Subscriptions;
 namespace WebApiDemoClient.Spot.ViewModels
 {
     /// <summary>
-    /// The spot volume panel: the price panel's jobs for a spot's volumes.
+    /// The spot volume panel: the price panel's get, subscribe and stop for a spot's volumes.
     /// </summary>
     public class SpotVolumeViewModel : SpotPriceViewModel
     {
